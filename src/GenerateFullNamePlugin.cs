@@ -74,15 +74,15 @@ namespace CRM2011PluginUtilities
                     // this lookup throws. An attribute left out of that image stays null and drops
                     // out of the generated name.
                     Entity preImage = context.PreEntityImages["PreImage"];
-                    // A part cleared in this request arrives as null and gets refilled from the
-                    // stored value, so clearing a part never removes it from the full name.
-                    if (firstname == null && preImage.Contains(firstNameAttributeName))
+                    // A part cleared in this request is in the Target with a null value and is
+                    // not refilled from the stored value.
+                    if (!targetEntity.Contains(firstNameAttributeName) && preImage.Contains(firstNameAttributeName))
                         firstname = preImage[firstNameAttributeName] as string;
 
-                    if (middlename == null && preImage.Contains(middleNameAttributeName))
+                    if (!targetEntity.Contains(middleNameAttributeName) && preImage.Contains(middleNameAttributeName))
                         middlename = preImage[middleNameAttributeName] as string;
 
-                    if (lastname == null && preImage.Contains(lastNameAttributeName))
+                    if (!targetEntity.Contains(lastNameAttributeName) && preImage.Contains(lastNameAttributeName))
                         lastname = preImage[lastNameAttributeName] as string;
 
                 }

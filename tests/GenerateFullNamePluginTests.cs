@@ -39,6 +39,12 @@ public class GenerateFullNamePluginTests
         Assert.Equal("John Quincy Smith", Run(5, "Update", new Entity("contact") { ["lastname"] = "Smith" }, JohnQuincyAdams()));
     }
 
+    [Fact]
+    public void UpdateLeavesOutAPartClearedInTheTarget()
+    {
+        Assert.Equal("John Adams", Run(5, "Update", new Entity("contact") { ["middlename"] = null }, JohnQuincyAdams()));
+    }
+
     [Theory]
     [InlineData("", "Plugin step must have configuration XML")]
     [InlineData("<Configuration>", "Error while parsing the step configuration XML for the plugin")]
